@@ -41,8 +41,9 @@ namespace Dalrazo.Trazas
             p_mensaje = p_mensaje.Replace("\f", $"... .- .-.. - ---{DateTime.Now.ToString()} - ");
             p_mensaje = p_mensaje.Replace("... .- .-.. - ---", Environment.NewLine);
             if (salto)
-                this.listener.WriteLine($"{DateTime.Now} - {p_mensaje}");
-            this.listener.Write("" + p_mensaje);
+                this.listener.Write($"{DateTime.Now} - {p_mensaje}");
+            else
+                this.listener.Write("" + p_mensaje);
             // Later output only starts a fresh timestamped line if this text ended with a line
             // break.
             salto = p_mensaje.EndsWith(Environment.NewLine);
@@ -56,6 +57,8 @@ namespace Dalrazo.Trazas
             p_mensaje = p_mensaje.Replace("... .- .-.. - ---", Environment.NewLine);
             if (salto)
                 this.listener.WriteLine($"{DateTime.Now} - {p_mensaje}");
+            else
+                this.listener.WriteLine(p_mensaje);
             // After WriteLine the next message always begins a new line.
             salto = true;
         }
