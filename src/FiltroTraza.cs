@@ -75,8 +75,9 @@ namespace Dalrazo.Trazas
                         if (*punteroPatron == '\x0000')
                             return true;
 
-                        // Moves to the next text character equal to the first literal after '%'.
-                        while (*punteroTexto != '\x0000' && !Iguales(*punteroPatron, *punteroTexto))
+                        // Moves to the next text character that the first pattern character after '%'
+                        // matches: any one for '_', else an equal one.
+                        while (*punteroTexto != '\x0000' && *punteroPatron != '_' && !Iguales(*punteroPatron, *punteroTexto))
                             ++punteroTexto;
                         if (*punteroTexto == '\x0000')
                         {
@@ -101,7 +102,7 @@ namespace Dalrazo.Trazas
                         }
                     }
 
-                    if (*punteroPatron != '_' && !Iguales(*punteroPatron, *punteroTexto))
+                    if (*punteroTexto == '\x0000' || (*punteroPatron != '_' && !Iguales(*punteroPatron, *punteroTexto)))
                     {
                         return false;
                     }
