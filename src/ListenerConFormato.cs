@@ -23,12 +23,12 @@ namespace Dalrazo.Trazas
 
         public override void Write(string? p_mensaje)
         {
-            Escribir(p_mensaje);
+            Escribir(p_mensaje ?? "");
         }
 
         public override void WriteLine(string? p_mensaje)
         {
-            EscribirYSaltar(p_mensaje);
+            EscribirYSaltar(p_mensaje ?? "");
         }
 
         private void Escribir(string? p_mensaje)

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -38,7 +39,7 @@ namespace Dalrazo.Trazas
         {
             this.CompruebaFichero();
             fichero.AutoFlush = Trace.AutoFlush;
-            fichero.WriteLine(p_mensaje);
+            fichero.Write(p_mensaje);
             fichero.Close();
             fichero = null;
 
@@ -223,7 +224,7 @@ namespace Dalrazo.Trazas
         {
             return Directory.GetDirectories(p_carpetaRaiz)
                 .Select(p_ruta => new { Ruta = p_ruta, Regex = Regex.Match(Path.GetFileName(p_ruta), @"^(?<anio>\d{4})_(?<mes>\d{2})_(?<dia>\d{2})$") })
-                .Where(p_carpeta => p_carpeta.Regex.Success)
+                .Where(p_carpeta => p_carpeta.Regex.Success && DateTime.TryParseExact(p_carpeta.Regex.Value, "yyyy_MM_dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out _))
                 .Select(p_carpeta => new { p_carpeta.Ruta, Fecha = new DateTime(int.Parse(p_carpeta.Regex.Groups["anio"].Value), int.Parse(p_carpeta.Regex.Groups["mes"].Value), int.Parse(p_carpeta.Regex.Groups["dia"].Value)) })
                 .Where(p_carpeta => p_carpeta.Fecha < p_fecha)
                 .Select(p_carpeta => p_carpeta.Ruta)

@@ -15,16 +15,16 @@ namespace Dalrazo.Trazas.Tests
             Trace.WriteLine("tres");
             Trace.TraceError("boom");
             Trace.WriteLine("cuatro\ncinco");
+            Trace.WriteLine((string?)null);
 
             string[] l_lineas = LineasDeHoy("t.log");
-            Assert.Equal(7, l_lineas.Length);
+            Assert.Equal(6, l_lineas.Length);
             Assert.Equal("uno", SinHora(l_lineas[0]));
-            Assert.Equal("dos", SinHora(l_lineas[1]));
-            Assert.Equal("tres", l_lineas[2]);
-            Assert.EndsWith(" Error: 0 : ", SinHora(l_lineas[3]));
-            Assert.Equal("boom", l_lineas[4]);
-            Assert.Equal("cuatro", SinHora(l_lineas[5]));
-            Assert.Equal("cinco", SinHora(l_lineas[6]));
+            Assert.Equal("dostres", SinHora(l_lineas[1]));
+            Assert.EndsWith(" Error: 0 : boom", SinHora(l_lineas[2]));
+            Assert.Equal("cuatro", SinHora(l_lineas[3]));
+            Assert.Equal("cinco", SinHora(l_lineas[4]));
+            Assert.Equal("", SinHora(l_lineas[5]));
         }
     }
 }
