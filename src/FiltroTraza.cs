@@ -83,8 +83,8 @@ namespace Dalrazo.Trazas
                         {
                             return false;
                         }
-                        char* puntrotiraux = punteroTexto;
-                        char* puntrporaux = punteroPatron;
+                        char* anclaTexto = punteroTexto;
+                        char* anclaPatron = punteroPatron;
                         while (*punteroTexto != '\x0000' && *punteroPatron != '\x0000' && *punteroPatron != '%' && (Iguales(*punteroPatron, *punteroTexto) || *punteroPatron == '_'))
                         {
                             ++punteroTexto;
@@ -97,8 +97,8 @@ namespace Dalrazo.Trazas
                         // fails at index 0, then matches from index 1.
                         if (*punteroPatron != '%') //backtrack
                         {
-                            punteroTexto = (puntrotiraux + 1);
-                            punteroPatron = (puntrporaux - 1);
+                            punteroTexto = anclaTexto + 1;
+                            punteroPatron = anclaPatron - 1;
                         }
                     }
 
