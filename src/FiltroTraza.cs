@@ -33,13 +33,13 @@ namespace Dalrazo.Trazas
         public override void Write(string? message)
         {
             // A null message is matched as an empty text.
-            if (string.IsNullOrEmpty(this.filtro) || FiltroTraza.OracleLike(message, this.filtro))
+            if (string.IsNullOrEmpty(this.filtro) || OracleLike(message, this.filtro))
                 listener.Write(message);
         }
 
         public override void WriteLine(string? message)
         {
-            if (string.IsNullOrEmpty(this.filtro) || FiltroTraza.OracleLike(message, this.filtro))
+            if (string.IsNullOrEmpty(this.filtro) || OracleLike(message, this.filtro))
                 listener.WriteLine(message);
         }
 
@@ -48,8 +48,7 @@ namespace Dalrazo.Trazas
         /// </summary>
         private static bool Iguales(char a, char b)
         {
-            bool iguales = string.Equals(Convert.ToString(a), Convert.ToString(b), StringComparison.CurrentCultureIgnoreCase);
-            return iguales;
+            return string.Equals(Convert.ToString(a), Convert.ToString(b), StringComparison.CurrentCultureIgnoreCase);
         }
 
         /// <summary>
@@ -66,31 +65,31 @@ namespace Dalrazo.Trazas
             {
                 char* punteroTexto = pTexto, punteroPatron = pPatron;
 
-                while (*punteroPatron != '\x0000')
+                while (*punteroPatron != '\0')
                 {
                     while (*punteroPatron == '%')
                     {
                         ++punteroPatron;
                         // A trailing '%' accepts whatever text is left.
-                        if (*punteroPatron == '\x0000')
+                        if (*punteroPatron == '\0')
                             return true;
 
                         // Moves to the next text character that the first pattern character after '%'
                         // matches: any one for '_', else an equal one.
-                        while (*punteroTexto != '\x0000' && *punteroPatron != '_' && !Iguales(*punteroPatron, *punteroTexto))
+                        while (*punteroTexto != '\0' && *punteroPatron != '_' && !Iguales(*punteroPatron, *punteroTexto))
                             ++punteroTexto;
-                        if (*punteroTexto == '\x0000')
+                        if (*punteroTexto == '\0')
                         {
                             return false;
                         }
                         char* anclaTexto = punteroTexto;
                         char* anclaPatron = punteroPatron;
-                        while (*punteroTexto != '\x0000' && *punteroPatron != '\x0000' && *punteroPatron != '%' && (Iguales(*punteroPatron, *punteroTexto) || *punteroPatron == '_'))
+                        while (*punteroTexto != '\0' && *punteroPatron != '\0' && *punteroPatron != '%' && (Iguales(*punteroPatron, *punteroTexto) || *punteroPatron == '_'))
                         {
                             ++punteroTexto;
                             ++punteroPatron;
                         }
-                        if (*punteroTexto == '\x0000' && *punteroPatron == '\x0000')
+                        if (*punteroTexto == '\0' && *punteroPatron == '\0')
                             return true;
                         // The segment after '%' failed. Retry from one character past the last
                         // anchor, with the pattern back on the '%'. Example: "%ab" against "aab"
@@ -102,7 +101,7 @@ namespace Dalrazo.Trazas
                         }
                     }
 
-                    if (*punteroTexto == '\x0000' || (*punteroPatron != '_' && !Iguales(*punteroPatron, *punteroTexto)))
+                    if (*punteroTexto == '\0' || (*punteroPatron != '_' && !Iguales(*punteroPatron, *punteroTexto)))
                     {
                         return false;
                     }
@@ -111,7 +110,7 @@ namespace Dalrazo.Trazas
                     ++punteroPatron;
                 }
                 // The pattern is used up, so it matches only if the text is used up too.
-                return *punteroTexto == '\x0000';
+                return *punteroTexto == '\0';
             }
         }
     }
