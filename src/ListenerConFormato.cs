@@ -43,7 +43,7 @@ namespace Dalrazo.Trazas
             if (salto)
                 this.listener.Write($"{DateTime.Now} - {p_mensaje}");
             else
-                this.listener.Write("" + p_mensaje);
+                this.listener.Write(p_mensaje);
             // Later output only starts a fresh timestamped line if this text ended with a line
             // break.
             salto = p_mensaje.EndsWith(Environment.NewLine);

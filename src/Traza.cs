@@ -9,7 +9,7 @@ namespace Dalrazo.Trazas
         /// </summary>
         public static void Iniciar(string? p_rutaRaiz, string? p_nombreFichero, string? p_filtro, int p_maxDiasTraza)
         {
-            Iniciar(p_rutaRaiz, p_nombreFichero, new object(), p_filtro!, p_maxDiasTraza);
+            Iniciar(p_rutaRaiz, p_nombreFichero, new object(), p_filtro, p_maxDiasTraza);
         }
         public static void Iniciar(string? p_rutaRaiz, string? p_nombreFichero, object p_valores, string? p_filtro, int p_maxDiasTraza)
         {

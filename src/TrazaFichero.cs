@@ -87,7 +87,7 @@ namespace Dalrazo.Trazas
                     // Appends to the file and creates it when it does not exist.
                     fichero = new StreamWriter(l_rutaFichero, true);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     //Si no se puede abrir, abrimos otro fichero con nombre único en modo append
                     string l_nombreRaiz = Path.GetFileNameWithoutExtension(this.nombreFichero);
